@@ -148,6 +148,7 @@ class SqlServer
 
     static void Run(SqliteCommand cmd, BinaryWriter w)
     {
+        // SQLite numbers an INTEGER PRIMARY KEY itself and names the last one last_insert_rowid()
         cmd.CommandText = cmd.CommandText.Replace(" IDENTITY", "").Replace("SELECT CONVERT(Int,SCOPE_IDENTITY())", "; SELECT last_insert_rowid()");
         using (var r = cmd.ExecuteReader())
         {
