@@ -53,7 +53,8 @@ class SqlServer
                 do
                 {
                     header = Get(s, 8);
-                    request.Write(Get(s, (header[2] << 8 | header[3]) - 8), 0, (header[2] << 8 | header[3]) - 8);
+                    byte[] part = Get(s, (header[2] << 8 | header[3]) - 8);
+                    request.Write(part, 0, part.Length);
                 }
                 while ((header[1] & 1) == 0);
                 Answer(header[0], request.ToArray(), db, new BinaryWriter(m, Encoding.Unicode));
