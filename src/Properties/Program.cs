@@ -8,20 +8,19 @@ class Program
 {
     public static int Main()
     {
-        // This is the configuration entry name, not the connection string itself; an absent entry
-        // makes the indexer return null and the next line throw.
-        const string connectionString = "abc";
-        var cs = ConfigurationManager.ConnectionStrings[connectionString].ConnectionString;
+        // An absent entry makes the indexer return null and the next line throw.
+        const string connectionStringName = "abc";
+        var cs = ConfigurationManager.ConnectionStrings[connectionStringName].ConnectionString;
         DataContext NumbersDB = new DataContext(cs);
         Table<Number> Numbers = NumbersDB.GetTable<Number>();
         // The filter is translated to SQL and runs on the server; for rows 4, 7, 8, 10 only 8 and
         // 10 come back. The query runs only when enumerated.
-        IQueryable<Number> NumEventExpr =
+        IQueryable<Number> NumEvenExpr =
         from val in Numbers
         where (val.digit % 2 == 0 && val.digit > 6)
         select val;
 
-        foreach (var number in NumEventExpr)
+        foreach (var number in NumEvenExpr)
         {
           // Each value is followed by a space, so the line always ends with a trailing space.
           Console.Write("{0} ", number.digit);
